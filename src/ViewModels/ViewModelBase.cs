@@ -1,0 +1,9 @@
+namespace Keybinder.ViewModels
+{
+    /// <summary>
+    /// View model base.
+    /// </summary>
+    public abstract class ViewModelBase : BindableObject
+    {
+    }
+}
