@@ -56,10 +56,9 @@ namespace Keybinder.Models
             if (!Directory.Exists(ConfigurationPath))
             { Directory.CreateDirectory(ConfigurationPath); }
 
-            // The watcher is set up before loading so that it exists when UpdateActiveSet runs at
-            // the end of LoadConfiguration.
-            SetupFileWatcher();
+            // The watcher is set up after loading, because only then is the game path known.
             LoadConfiguration();
+            SetupFileWatcher();
         }
 
         static void SetupFileWatcher()
@@ -329,6 +328,20 @@ namespace Keybinder.Models
             }
 
             return File.ReadAllText(Path.Combine(ConfigurationPath, keybindingSet.FileName));
+        }
+
+        public static void SetContent(KeybindingSet keybindingSet, string content)
+        {
+            if (string.IsNullOrEmpty(keybindingSet.FileName))
+            {
+                if (!IsLoLPathValid)
+                { return; }
+
+                File.WriteAllText(ActiveSetFile, content);
+                return;
+            }
+
+            File.WriteAllText(Path.Combine(ConfigurationPath, keybindingSet.FileName), content);
         }
 
         public static void SaveSet(KeybindingSet set)
