@@ -103,8 +103,9 @@ namespace Keybinder.Models
                 // if the new folder is invalid.
                 SaveConfiguration();
 
-                // A watcher created for an earlier path is not disposed here; only the field is
-                // replaced.
+                // The watcher created for an earlier path is disposed before the new one is set up.
+                if (fileSystemWatcher != null)
+                { fileSystemWatcher.Dispose(); }
                 SetupFileWatcher();
                 UpdateActiveSet();
             }
@@ -253,9 +254,10 @@ namespace Keybinder.Models
             const bool overwriteExistingFile = true;
             // File.Copy keeps the source's last write time, and that equal timestamp is what
             // IsCurrent later matches on.
-            File.Copy(targetPath, ActiveSetFile, overwriteExistingFile);
-
-            fileSystemWatcher.EnableRaisingEvents = true;
+            try
+            { File.Copy(targetPath, ActiveSetFile, overwriteExistingFile); }
+            finally
+            { fileSystemWatcher.EnableRaisingEvents = true; }
 
             // ActiveSet is not null here: a valid path means UpdateActiveSet has set at least the
             // placeholder.

@@ -23,8 +23,8 @@ namespace Keybinder.ViewModels
         /// </summary>
         public BasicSetManagementViewModel()
         {
-            // Storage may raise this off the UI thread, so the insert is marshalled through the
-            // dispatcher. The Any check in the handler reads the collection on the raising thread.
+            // Storage may raise this off the UI thread, so the check and the insert are marshalled
+            // through the dispatcher.
             Storage.ActiveSetChanged += (o, e) =>
             {
                 if (Storage.ActiveSet == null)
@@ -36,15 +36,18 @@ namespace Keybinder.ViewModels
                 {
                     // At most one unsaved set is kept, always at the front. Another unsaved active
                     // set is not added while one is already listed.
-                    var activeSetPresent = this.availableSets.Any(vm => !vm.Set.IsSaved);
-                    if (!activeSetPresent)
-                    {
-                        // This handler is attached before the collection below is assigned. If the
-                        // event fires during construction, availableSets is still null.
-                        Application.Current.Dispatcher.Invoke(
-                            new Action(() => this.availableSets.Insert(0, GetViewModel(Storage.ActiveSet))),
-                            new object[0]);
-                    }
+                    // This handler is attached before the collection below is assigned. If the
+                    // event fires during construction, availableSets is still null.
+                    Application.Current.Dispatcher.Invoke(
+                        new Action(() =>
+                        {
+                            var activeSetPresent = this.availableSets.Any(vm => !vm.Set.IsSaved);
+                            if (!activeSetPresent)
+                            {
+                                this.availableSets.Insert(0, GetViewModel(Storage.ActiveSet));
+                            }
+                        }),
+                        new object[0]);
                 }
             };
 
@@ -111,12 +114,17 @@ namespace Keybinder.ViewModels
                     }
                     break;
                 case NotifyCollectionChangedAction.Reset:
-                    // After a Reset every view model is rebuilt, including any unsaved set at the
-                    // front, since only storage's saved sets are added back.
+                    // After a Reset the list is rebuilt from storage's saved sets. The unsaved set at
+                    // the front and the existing view models, with their working edits, are kept.
+                    var previous = this.availableSets.ToList();
                     this.availableSets.Clear();
+                    foreach (var unsaved in previous.Where(i => !i.Set.IsSaved))
+                    {
+                        this.availableSets.Add(unsaved);
+                    }
                     foreach (var keybindingSet in Storage.AvailableSets)
                     {
-                        this.availableSets.Add(GetViewModel(keybindingSet));
+                        this.availableSets.Add(previous.FirstOrDefault(i => i.Set == keybindingSet) ?? GetViewModel(keybindingSet));
                     }
                     break;
                 default:

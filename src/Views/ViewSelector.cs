@@ -60,6 +60,7 @@ namespace Keybinder.Views
                 if (vmType.IsAssignableFrom(node.Type))
                 {
                     thisNode.Children.Add(node);
+                    node.Parent = thisNode;
                 }
             }
 
@@ -70,8 +71,6 @@ namespace Keybinder.Views
                 parentNode.Children.Remove(node);
             }
 
-            // The moved nodes keep their old Parent value, which still points at parentNode. A
-            // fallback walk from them skips the new node.
             parentNode.Children.Add(thisNode);
         }
 
