@@ -40,9 +40,8 @@ namespace Keybinder.Controls
             // The popup content lives in its own window. Bringing that window to the front lets it
             // take keyboard focus and fire MouseLeave. This requires Child to be set and shown,
             // otherwise the handle lookup gets null.
-            var p = (HwndSource)HwndSource.FromVisual(this.Child);
-            IntPtr h = p.Handle;
-            NativeMethods.SetForegroundWindow(h);
+            var source = (HwndSource)HwndSource.FromVisual(this.Child);
+            NativeMethods.SetForegroundWindow(source.Handle);
         }
 
         /// <summary>
@@ -52,27 +51,27 @@ namespace Keybinder.Controls
         /// <param name="args">The <see cref="System.EventArgs"/> instance containing the event data.</param>
         private void FadeOut(object sender, EventArgs args)
         {
-            var io = new DoubleAnimation
+            var fade = new DoubleAnimation
             {
                 From = 1,
                 To = 0,
                 Duration = new Duration(TimeSpan.FromSeconds(0.1))
             };
 
-            var s = new Storyboard();
+            var storyboard = new Storyboard();
             // FillBehavior Stop resets opacity to 1 when the fade ends. Because the popup is
             // closed at that point, it reopens fully visible.
-            s.FillBehavior = FillBehavior.Stop;
-            s.Children.Add(io);
+            storyboard.FillBehavior = FillBehavior.Stop;
+            storyboard.Children.Add(fade);
 
-            Storyboard.SetTarget(io, this.Child);
-            Storyboard.SetTargetProperty(io, new PropertyPath("Opacity"));
+            Storyboard.SetTarget(fade, this.Child);
+            Storyboard.SetTargetProperty(fade, new PropertyPath("Opacity"));
 
             // The popup closes only after the 0.1 second fade. If the mouse returns during the
             // fade, it still closes.
-            s.Completed += (o, e) => this.IsOpen = false;
+            storyboard.Completed += (o, e) => this.IsOpen = false;
 
-            s.Begin();
+            storyboard.Begin();
         }
 
         /// <summary>
