@@ -306,8 +306,7 @@ namespace Keybinder.Views
                 var data = element.ToString();
                 // Parsing XAML is slow, and a new template is built on every selection, with no
                 // caching.
-                var template = XamlReader.Parse(data) as DataTemplate;
-                return template;
+                return XamlReader.Parse(data) as DataTemplate;
             }
 
             private static string GetRandomString()
@@ -317,8 +316,7 @@ namespace Keybinder.Views
                 // letters further along, so the prefix is a valid XML name that never starts with
                 // a digit.
                 var extended = result.Select(c => (char)(c + 17)).ToArray();
-                var returnResult = new string(extended);
-                return returnResult;
+                return new string(extended);
             }
         }
 
