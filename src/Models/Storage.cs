@@ -250,12 +250,12 @@ namespace Keybinder.Models
             // switch is half done.
             fileSystemWatcher.EnableRaisingEvents = false;
 
-            var targetPath = Path.Combine(ConfigurationPath, set.FileName);
+            var setPath = Path.Combine(ConfigurationPath, set.FileName);
             const bool overwriteExistingFile = true;
             // File.Copy keeps the source's last write time, and that equal timestamp is what
             // IsCurrent later matches on.
             try
-            { File.Copy(targetPath, ActiveSetFile, overwriteExistingFile); }
+            { File.Copy(setPath, ActiveSetFile, overwriteExistingFile); }
             finally
             { fileSystemWatcher.EnableRaisingEvents = true; }
 
@@ -295,10 +295,10 @@ namespace Keybinder.Models
         {
             availableSets.Remove(set);
 
-            var targetPath = Path.Combine(ConfigurationPath, set.FileName);
+            var setPath = Path.Combine(ConfigurationPath, set.FileName);
             // If the removed set was active, UpdateActiveSet falls back to the "Unsaved"
             // placeholder.
-            File.Delete(targetPath);
+            File.Delete(setPath);
             UpdateActiveSet();
         }
 
@@ -310,9 +310,9 @@ namespace Keybinder.Models
             if (!File.Exists(ActiveSetFile))
             { return false; }
 
-            var targetPath = Path.Combine(ConfigurationPath, set.FileName);
+            var setPath = Path.Combine(ConfigurationPath, set.FileName);
             var sharedFileInfo = new FileInfo(ActiveSetFile);
-            var setFileInfo = new FileInfo(targetPath);
+            var setFileInfo = new FileInfo(setPath);
 
             // Only timestamps are compared, not contents, so edits that keep the timestamp go
             // unnoticed.
