@@ -225,12 +225,10 @@ namespace Keybinder.Models
 
             foreach (var set in AvailableSets)
             {
-                var setElement = new XElement("set", new object[]
-				{
-					new XElement("title", set.Title),
-					new XElement("description", set.Description),
-					new XElement("filename", set.FileName)
-				});
+                var setElement = new XElement("set",
+                    new XElement("title", set.Title),
+                    new XElement("description", set.Description),
+                    new XElement("filename", set.FileName));
 
                 doc.Root.Add(setElement);
             }
