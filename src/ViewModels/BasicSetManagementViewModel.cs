@@ -39,15 +39,14 @@ namespace Keybinder.ViewModels
                     // This handler is attached before the collection below is assigned. If the
                     // event fires during construction, availableSets is still null.
                     Application.Current.Dispatcher.Invoke(
-                        new Action(() =>
+                        () =>
                         {
-                            var activeSetPresent = this.availableSets.Any(vm => !vm.Set.IsSaved);
-                            if (!activeSetPresent)
+                            var unsavedSetPresent = this.availableSets.Any(vm => !vm.Set.IsSaved);
+                            if (!unsavedSetPresent)
                             {
                                 this.availableSets.Insert(0, GetViewModel(Storage.ActiveSet));
                             }
-                        }),
-                        new object[0]);
+                        });
                 }
             };
 
