@@ -56,10 +56,10 @@ namespace Keybinder.ViewModels
         {
             // The parameter must be a KeybindingSetViewModel. Any other value, including null,
             // gives an invalid cast or a dialog with no data.
-            var set = (KeybindingSetViewModel)parameter;
+            var setViewModel = (KeybindingSetViewModel)parameter;
             var dialog = new EditDialogView
             {
-                DataContext = set
+                DataContext = setViewModel
             };
 
             dialog.ShowDialog();
